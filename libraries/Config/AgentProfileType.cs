@@ -1,0 +1,9 @@
+namespace CyroRex.Libraries.Config
+{
+    public enum AgentProfileType
+    {
+        Workstation,
+        Server,
+        DomainController
+    }
+}
