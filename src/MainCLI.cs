@@ -45,7 +45,7 @@ namespace CyroRex.CLI
         /// </summary>
         public static string ProcessCommand(RegistryConfig rc, string command, params string[] commandArgs)
         {
-            switch (command.ToLower().TrimStart('/'))
+            switch (command.ToLowerInvariant().TrimStart('/'))
             {
                 case "list":
                     return new CommandList().Execute(rc);

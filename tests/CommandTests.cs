@@ -115,6 +115,9 @@ namespace CyroRex.Tests
             Assert.Contains(
                 new EventLog("Application").Entries.Cast<EventLogEntry>(),
                 e => e.Source == "CyroRex Agent" && e.EntryType == EventLogEntryType.Warning && e.Message == message);
+
+            Run("set", "Token", "s3cret");
+            Assert.DoesNotContain(new EventLog("Application").Entries.Cast<EventLogEntry>(), e => e.Message.Contains("s3cret"));
         }
 
         [Fact]

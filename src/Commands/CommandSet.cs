@@ -62,7 +62,9 @@ namespace CyroRex.CLI.Commands
                 registryConfig.Remove(configKey);
             }
 
-            var message =
+            // The token is a secret, so its values are kept out of the event log.
+            var message = configKey == RegistryConfigProperty.Token ?
+                $"CyroRex CLI was used to change the value of key '{configKey}'" :
                 $"CyroRex CLI was used to change the value of key '{configKey}' from '{currentValue}' to '{newValue}'";
 
             // Every change is written to the event log as a warning, including resets.
